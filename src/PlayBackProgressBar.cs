@@ -348,11 +348,6 @@ namespace NetSDKCS.Control
         {
             double onePixelsMinutes = fiveMinute * oneMinuteSecondsNumber / fiveMinuteWidth;
             int hour = (currentBottomPoint.X - barMargin.Left) / (int)oneHourWidth;
-            // A bottom marker at the right end of the bar gives hour 24, which is clamped to 23.
-            if (hour == hourCount)
-            {
-                hour = 23;
-            }
             // Hour comes from the bottom marker, minute and second from the top marker's offset in
             // the hour. With fiveMinuteWidth 40 a pixel is 7.5 s. A top offset of 100 px gives 2
             // steps (10 min) plus 20 px (150 s), so the result is minute 12, second 30.
@@ -367,6 +362,12 @@ namespace NetSDKCS.Control
                 minute = lastMinuteOrSecond;
                 second = lastMinuteOrSecond;
                 hour--;
+            }
+            // A bottom marker at the right end of the bar gives hour 24. Unless the rule above has
+            // already made it 23:59:59, it is clamped to 23.
+            if (hour == hourCount)
+            {
+                hour = 23;
             }
             DateTime dt = new DateTime(playBackStartTime.Year, playBackStartTime.Month, playBackStartTime.Day, hour, minute, second);
             return dt;
@@ -1000,7 +1001,7 @@ namespace NetSDKCS.Control
 
         private void DrawBottomRect(Graphics g, VideoRect videoRect)
         {
-            g.FillRectangle(barFillColor, new Rectangle(videoRect.StartPoint, this.Height - barMargin.Bottom - barHeight + 1, videoRect.EndPoint - videoRect.StartPoint - 1, barHeight));
+            g.FillRectangle(barFillColor, new Rectangle(videoRect.StartPoint, this.Height - barMargin.Bottom - barHeight + 1, videoRect.EndPoint - videoRect.StartPoint, barHeight));
         }
 
         private void DrawTopRectByHour(int hour)
