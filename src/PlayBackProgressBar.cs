@@ -413,13 +413,14 @@ namespace NetSDKCS.Control
 
             if (oldTopPointX < currentTopPoint.X)
             {
-                if ((currentBottomPoint.X - barMargin.Left) % oneHourWidth == 0)
+                if ((currentBottomPoint.X - barMargin.Left) % oneHourWidth == 0 && currentBottomPoint.X != barMargin.Left)
                 {
-                    // With the bottom marker on an hour boundary, a top position within one bottom
-                    // pixel of the hour's end leaves the bottom marker where it is. It is not
-                    // pushed into the next hour.
+                    // With the bottom marker on an hour boundary other than the start of the bar, a
+                    // top position within one bottom pixel of the hour's end leaves the bottom
+                    // marker where it is. It is not pushed into the next hour.
                     if (spacingValue + onePixelsValue >= oneHourSecondsNumber)
                     {
+                        g.Dispose();
                         return;
                     }
                 }
@@ -432,6 +433,7 @@ namespace NetSDKCS.Control
                 if (currentBottomPoint.X - barMargin.Left == 0 ||
                     ((currentBottomPoint.X - barMargin.Left) % oneHourWidth == 0 && spacingValue < onePixelsValue))
                 {
+                    g.Dispose();
                     return;
                 }
                 int currentSpacingValue = 0;
@@ -451,6 +453,7 @@ namespace NetSDKCS.Control
                 tempBottomValue = (int)(currentBottomPoint.X - (currentSpacingValue - spacingValue) / onePixelsValue);
             }
             DrawBottomTriangleWithTopTriangleMove(g, tempBottomValue);
+            g.Dispose();
         }
 
 
@@ -541,6 +544,7 @@ namespace NetSDKCS.Control
                 }
             }
             DrawBottomTriangleWithBottomTriangleMove(g, currentPointX);
+            g.Dispose();
             //draw top bar rect
             if ((int)spacingValue != hourCount)
             {
@@ -634,10 +638,11 @@ namespace NetSDKCS.Control
             {
                 // With the bottom marker on a boundary and the top marker at 0 or 3600 s, the
                 // bottom marker goes back one hour only when the top marker came from the right
-                // end. This undoes the step taken there.
+                // end to 0. This undoes the step taken there; a click at the right end again
+                // leaves it.
                 if ((currentBottomPoint.X - barMargin.Left) % oneHourWidth == 0 && (spacingValue == 0 || spacingValue == oneHourSecondsNumber))
                 {
-                    if (oldTopPointX == barWidth + barMargin.Left)
+                    if (oldTopPointX == barWidth + barMargin.Left && spacingValue == 0)
                     {
                         tempBottomValue = currentBottomPoint.X - (int)oneHourWidth;
                     }
@@ -660,6 +665,7 @@ namespace NetSDKCS.Control
 
             }
             DrawBottomTriangleWithTopTriangleMove(g, tempBottomValue);
+            g.Dispose();
         }
 
 
@@ -668,7 +674,7 @@ namespace NetSDKCS.Control
             topPointX = currentTopPoint.X;
             Graphics g = this.CreateGraphics();
             g.SmoothingMode = SmoothingMode.HighQuality;
-            DrawTriangleWithColor(g, currentTopPoint, Color.Black, new SolidBrush(Color.Black));
+            DrawTriangleWithColor(g, currentTopPoint, Color.Black, Brushes.Black);
             currentTopPoint = new Point(p.X, currentTopPoint.Y);
             DrawTriangle(g, currentTopPoint);
             return g;
@@ -683,7 +689,7 @@ namespace NetSDKCS.Control
             int tempY = currentBottomPoint.Y;
             if (currentPointX != currentBottomPoint.X)
             {
-                DrawTriangleWithColor(g, currentBottomPoint, Color.Black, new SolidBrush(Color.Black));
+                DrawTriangleWithColor(g, currentBottomPoint, Color.Black, Brushes.Black);
                 currentBottomPoint = new Point(currentPointX, tempY);
                 DrawTriangle(g, currentBottomPoint);
             }
@@ -695,7 +701,7 @@ namespace NetSDKCS.Control
             bottomPointX = currentBottomPoint.X;
             Graphics g = this.CreateGraphics();
             g.SmoothingMode = SmoothingMode.HighQuality;
-            DrawTriangleWithColor(g, currentBottomPoint, Color.Black, new SolidBrush(Color.Black));
+            DrawTriangleWithColor(g, currentBottomPoint, Color.Black, Brushes.Black);
             currentBottomPoint = new Point(p.X, this.Height - barMargin.Bottom + triangleMarinBarBottom);
             DrawTriangle(g, currentBottomPoint);
             return g;
@@ -707,7 +713,7 @@ namespace NetSDKCS.Control
         private void DrawBottomTriangleWithBottomTriangleMove(Graphics g, int currentPointX)
         {
             //delete old point
-            DrawTriangleWithColor(g, currentTopPoint, Color.Black, new SolidBrush(Color.Black));
+            DrawTriangleWithColor(g, currentTopPoint, Color.Black, Brushes.Black);
             //create new point
             currentTopPoint = new Point(currentPointX, barMargin.Top + barHeight + barLineHeight);
             //draw new point
@@ -854,6 +860,7 @@ namespace NetSDKCS.Control
             g.SmoothingMode = SmoothingMode.HighQuality;
             MergeList();
             DrawProgress(g, ref topValue, ref bottomValue);
+            g.Dispose();
             SetFirstTime(topValue, bottomValue);
         }
 
@@ -912,7 +919,7 @@ namespace NetSDKCS.Control
             Point firstBottomPoint = new Point(bottomX, currentBottomPoint.Y);
             SeekBottomBar(firstBottomPoint);
             SeekTopBar(firstTopPoint);
-            if (currentVideosTime[0].StartTime.Day < playBackStartTime.Day)
+            if (currentVideosTime[0].StartTime.Date < playBackStartTime.Date)
             {
                 currentTime = "00:00:00";
             }
@@ -1016,6 +1023,7 @@ namespace NetSDKCS.Control
                     DrawTopRect(g, videoTopRect);
                 }
             }
+            g.Dispose();
         }
 
         public void Clear()
@@ -1031,6 +1039,7 @@ namespace NetSDKCS.Control
                 g.SmoothingMode = SmoothingMode.HighQuality;
                 g.FillRectangle(Brushes.Black, new Rectangle(barMargin.Left + 1, barMargin.Top + 1, barWidth - 2, barHeight));
                 g.FillRectangle(Brushes.Black, new Rectangle(barMargin.Left + 1, this.Height - barMargin.Bottom - barHeight + 1, barWidth - 2, barHeight));
+                g.Dispose();
                 Point firstTopPoint = new Point(barMargin.Left, currentTopPoint.Y);
                 Point firstBottomPoint = new Point(barMargin.Left, currentBottomPoint.Y);
                 SeekBottomBarWithTime(firstBottomPoint);
@@ -1041,7 +1050,7 @@ namespace NetSDKCS.Control
 
         /// <summary>
         /// Follows playback. Ignored while a mouse button is held on the control, and for a time
-        /// whose day number is before the playback start's. Markers only move forward, except that
+        /// on a day before the playback day. Markers only move forward, except that
         /// the top marker may go back to the left end when the time falls in the first pixel of an
         /// hour. 10:12:30 at 20 px per hour puts the bottom marker at 10 + 200 + 750 / 180 = 214
         /// and the top marker at 10 + 750 / 7.5 = 110.
@@ -1052,7 +1061,7 @@ namespace NetSDKCS.Control
             {
                 return;
             }
-            if (time.Day < playBackStartTime.Day)
+            if (time.Date < playBackStartTime.Date)
             {
                 return;
             }

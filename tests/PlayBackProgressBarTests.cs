@@ -105,11 +105,13 @@ namespace NetSDKCS.Control.Tests
         }
 
         [Fact]
-        public void ClickAtTheEndOfTheDayRaisesItsLastSecond()
+        public void ClickAtTheEndOfABarRaisesItsLastSecond()
         {
             this.bar.Init(day, new[] { Rec("22:00", "23:59:59") });
+            this.bar.ClickAt(marginLeft + 24 * this.HourWidth(), topRowY);
+            this.bar.ClickAt(marginLeft + 24 * this.HourWidth(), topRowY);
             this.bar.ClickAt(marginLeft + 24 * this.HourWidth(), this.BottomRowY());
-            Assert.Equal(new[] { At("23:59:59") }, this.raised);
+            Assert.Equal(new[] { At("22:59:59"), At("22:59:59"), At("23:59:59") }, this.raised);
         }
 
         [Fact]
@@ -121,6 +123,12 @@ namespace NetSDKCS.Control.Tests
             Assert.Equal("08:40:00", this.Label());
             this.bar.Release(this.HourX("08:40"), topRowY);
             Assert.Equal(new[] { At("08:40") }, this.raised);
+
+            this.bar.Init(day, new[] { Rec("00:00", "01:30") });
+            this.bar.Press(marginLeft, topRowY);
+            this.bar.Drag(marginLeft + 24 * this.HourWidth(), topRowY);
+            this.bar.Release(marginLeft + 24 * this.HourWidth(), topRowY);
+            Assert.Equal(At("00:59:59"), this.raised[1]);
         }
 
         [Fact]
