@@ -257,9 +257,9 @@ namespace NetSDKCS.Control
             DrawTriangle(g, bottomPoint);
         }
 
-        private void DrawTrackString(Graphics g, Point p, string timer, Brush brush)
+        private void DrawTrackString(Graphics g, Point p, string time, Brush brush)
         {
-            g.DrawString(timer.ToString(), new Font(new FontFamily(fontName), fontSize), brush, new PointF(p.X + fontSize, p.Y - 2));
+            g.DrawString(time.ToString(), new Font(new FontFamily(fontName), fontSize), brush, new PointF(p.X + fontSize, p.Y - 2));
         }
 
 
@@ -346,14 +346,14 @@ namespace NetSDKCS.Control
 
         private DateTime ChangePointToDateTime()
         {
-            double onePixelsMinutes = fiveMinute * oneMinuteSecondsNumber / fiveMinuteWidth;
+            double onePixelsSeconds = fiveMinute * oneMinuteSecondsNumber / fiveMinuteWidth;
             int hour = (currentBottomPoint.X - barMargin.Left) / (int)oneHourWidth;
             // Hour comes from the bottom marker, minute and second from the top marker's offset in
             // the hour. With fiveMinuteWidth 40 a pixel is 7.5 s. A top offset of 100 px gives 2
             // steps (10 min) plus 20 px (150 s), so the result is minute 12, second 30.
             int minute = (int)(((currentTopPoint.X - barMargin.Left) / (int)fiveMinuteWidth) * 5 +
-                ((currentTopPoint.X - barMargin.Left) % (int)fiveMinuteWidth * onePixelsMinutes / oneMinuteSecondsNumber));
-            int second = (int)((currentTopPoint.X - barMargin.Left) % (int)fiveMinuteWidth * onePixelsMinutes % oneMinuteSecondsNumber);
+                ((currentTopPoint.X - barMargin.Left) % (int)fiveMinuteWidth * onePixelsSeconds / oneMinuteSecondsNumber));
+            int second = (int)((currentTopPoint.X - barMargin.Left) % (int)fiveMinuteWidth * onePixelsSeconds % oneMinuteSecondsNumber);
             // A top marker at the right end reads as minute 60. It is turned into 59:59 of the
             // hour before, because a bottom marker on an hour boundary stands for the end of the
             // previous hour.
@@ -513,12 +513,12 @@ namespace NetSDKCS.Control
             int oldBottomPointX = 0;
             Graphics g = DrawBottomTriangleWithBottomTriangleMove(p, out oldBottomPointX);
             int spacingPoint = p.X - barMargin.Left;
-            double spacingValue = spacingPoint * hourCount / barWidth;
-            double dValue = spacingPoint % (int)oneHourWidth * oneHourSecondsNumber / (int)oneHourWidth;
+            int hour = spacingPoint * hourCount / barWidth;
+            double spacingValue = spacingPoint % (int)oneHourWidth * oneHourSecondsNumber / (int)oneHourWidth;
             int currentPointX = 0;
             if (oldBottomPointX < currentBottomPoint.X)
             {
-                int tempValue = (int)(dValue * barWidth / oneHourSecondsNumber);
+                int tempValue = (int)(spacingValue * barWidth / oneHourSecondsNumber);
                 // At the right end the offset in the hour is 0, which would put the top marker at
                 // the start. This keeps it at the right end, the close of hour 23.
                 if ((currentBottomPoint.X - barMargin.Left) / oneHourWidth == hourCount)
@@ -532,23 +532,23 @@ namespace NetSDKCS.Control
             }
             else
             {
-                // Here spacingValue is the hour index (offset * 24 / barWidth, integer division).
+                // The hour index is offset * 24 / barWidth, in integer division.
                 // A value of 24 means the right end of the bar.
-                if ((int)spacingValue == hourCount)
+                if (hour == hourCount)
                 {
                     currentPointX = barWidth + barMargin.Left;
                 }
                 else
                 {
-                    currentPointX = (int)(dValue * barWidth / oneHourSecondsNumber + barMargin.Left);
+                    currentPointX = (int)(spacingValue * barWidth / oneHourSecondsNumber + barMargin.Left);
                 }
             }
-            DrawBottomTriangleWithBottomTriangleMove(g, currentPointX);
+            DrawTopTriangleWithBottomTriangleMove(g, currentPointX);
             g.Dispose();
             //draw top bar rect
-            if ((int)spacingValue != hourCount)
+            if (hour != hourCount)
             {
-                DrawTopRectByHour((int)spacingValue);
+                DrawTopRectByHour(hour);
             }
 
         }
@@ -710,7 +710,7 @@ namespace NetSDKCS.Control
         /// <summary>
         /// Moves the top marker to currentPointX on its row; the bottom marker is not touched.
         /// </summary>
-        private void DrawBottomTriangleWithBottomTriangleMove(Graphics g, int currentPointX)
+        private void DrawTopTriangleWithBottomTriangleMove(Graphics g, int currentPointX)
         {
             //delete old point
             DrawTriangleWithColor(g, currentTopPoint, Color.Black, Brushes.Black);
@@ -1072,9 +1072,9 @@ namespace NetSDKCS.Control
 
             double onePixelsTopSeconds = fiveMinute * oneMinuteSecondsNumber / fiveMinuteWidth;
             double onePixelsBottomSeconds = oneHourSecondsNumber / oneHourWidth;
-            double minute = (time.Minute * oneMinuteSecondsNumber + time.Second) / onePixelsTopSeconds;
-            double hour = (time.Minute * oneMinuteSecondsNumber + time.Second) / onePixelsBottomSeconds;
-            bottomPoint.X = barMargin.Left + (int)(time.Hour * oneHourWidth + hour);
+            double topSpacingPoint = (time.Minute * oneMinuteSecondsNumber + time.Second) / onePixelsTopSeconds;
+            double bottomSpacingPoint = (time.Minute * oneMinuteSecondsNumber + time.Second) / onePixelsBottomSeconds;
+            bottomPoint.X = barMargin.Left + (int)(time.Hour * oneHourWidth + bottomSpacingPoint);
             bottomPoint.Y = oldBottomPoint.Y;
             // Bottom is sought before top because SeekBottomBar also moves the top marker.
             if (bottomPoint != oldBottomPoint)
@@ -1085,7 +1085,7 @@ namespace NetSDKCS.Control
                     oldBottomPoint = bottomPoint;
                 }
             }
-            topPoint.X = (int)minute + barMargin.Left;
+            topPoint.X = (int)topSpacingPoint + barMargin.Left;
             topPoint.Y = oldTopPoint.Y;
             if (topPoint != oldTopPoint)
             {
