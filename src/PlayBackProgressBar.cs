@@ -259,7 +259,7 @@ namespace NetSDKCS.Control
 
         private void DrawTrackString(Graphics g, Point p, string time, Brush brush)
         {
-            g.DrawString(time.ToString(), new Font(new FontFamily(fontName), fontSize), brush, new PointF(p.X + fontSize, p.Y - 2));
+            g.DrawString(time, new Font(new FontFamily(fontName), fontSize), brush, new PointF(p.X + fontSize, p.Y - 2));
         }
 
 
@@ -324,8 +324,7 @@ namespace NetSDKCS.Control
                 DateTime currentTime = ChangePointToDateTime();
                 if (IsCurrentTimeExist(currentTime))
                 {
-                    ProgressEventargs args = new ProgressEventargs(currentTime);
-                    OnProgressChanged(this, args);
+                    OnProgressChanged(this, new ProgressEventargs(currentTime));
                     oldTopPoint = currentTopPoint;
                     oldBottomPoint = currentBottomPoint;
                 }
@@ -369,8 +368,7 @@ namespace NetSDKCS.Control
             {
                 hour = 23;
             }
-            DateTime dt = new DateTime(playBackStartTime.Year, playBackStartTime.Month, playBackStartTime.Day, hour, minute, second);
-            return dt;
+            return new DateTime(playBackStartTime.Year, playBackStartTime.Month, playBackStartTime.Day, hour, minute, second);
         }
 
         private bool IsCurrentTimeExist(DateTime time)
@@ -518,7 +516,6 @@ namespace NetSDKCS.Control
             int currentPointX = 0;
             if (oldBottomPointX < currentBottomPoint.X)
             {
-                int tempValue = (int)(spacingValue * barWidth / oneHourSecondsNumber);
                 // At the right end the offset in the hour is 0, which would put the top marker at
                 // the start. This keeps it at the right end, the close of hour 23.
                 if ((currentBottomPoint.X - barMargin.Left) / oneHourWidth == hourCount)
@@ -527,7 +524,7 @@ namespace NetSDKCS.Control
                 }
                 else
                 {
-                    currentPointX = tempValue + barMargin.Left;
+                    currentPointX = (int)(spacingValue * barWidth / oneHourSecondsNumber) + barMargin.Left;
                 }
             }
             else
@@ -685,12 +682,10 @@ namespace NetSDKCS.Control
         /// </summary>
         private void DrawBottomTriangleWithTopTriangleMove(Graphics g, int currentPointX)
         {
-
-            int tempY = currentBottomPoint.Y;
             if (currentPointX != currentBottomPoint.X)
             {
                 DrawTriangleWithColor(g, currentBottomPoint, Color.Black, Brushes.Black);
-                currentBottomPoint = new Point(currentPointX, tempY);
+                currentBottomPoint = new Point(currentPointX, currentBottomPoint.Y);
                 DrawTriangle(g, currentBottomPoint);
             }
         }
