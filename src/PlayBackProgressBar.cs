@@ -141,7 +141,7 @@ namespace NetSDKCS.Control
         private void PlayBackProgressBar_Load(object sender, EventArgs e)
         {
             // Centres the label over the bar, using the same 24-multiple width as DrawBar.
-            timeLable.Location = new Point((((this.Width - barMargin.Left - barMargin.Right) / 24) * 24) / 2 - lableMarginLeft, lableMarginTop);
+            timeLable.Location = new Point((((this.Width - barMargin.Left - barMargin.Right) / hourCount) * hourCount) / 2 - lableMarginLeft, lableMarginTop);
             timeLable.Text = currentTime;
             this.Update();        
         }
@@ -350,7 +350,7 @@ namespace NetSDKCS.Control
             // Hour comes from the bottom marker, minute and second from the top marker's offset in
             // the hour. With fiveMinuteWidth 40 a pixel is 7.5 s. A top offset of 100 px gives 2
             // steps (10 min) plus 20 px (150 s), so the result is minute 12, second 30.
-            int minute = (int)(((currentTopPoint.X - barMargin.Left) / (int)fiveMinuteWidth) * 5 +
+            int minute = (int)(((currentTopPoint.X - barMargin.Left) / (int)fiveMinuteWidth) * fiveMinute +
                 ((currentTopPoint.X - barMargin.Left) % (int)fiveMinuteWidth * onePixelsSeconds / oneMinuteSecondsNumber));
             int second = (int)((currentTopPoint.X - barMargin.Left) % (int)fiveMinuteWidth * onePixelsSeconds % oneMinuteSecondsNumber);
             // A top marker at the right end reads as minute 60. It is turned into 59:59 of the
@@ -817,12 +817,12 @@ namespace NetSDKCS.Control
             {
                 // Whole 5-minute steps plus the remaining seconds: 10:12:30 gives 2 * 40 + 150 /
                 // 7.5 + 10 = 110.
-                videoTopRect.StartPoint = vt.StartTime.Minute / 5 * (int)fiveMinuteWidth + (int)(((vt.StartTime.Minute % 5 * 60 + vt.StartTime.Second) / onePixelsSecondsOnTop)) + barMargin.Left + 1;
+                videoTopRect.StartPoint = vt.StartTime.Minute / fiveMinute * (int)fiveMinuteWidth + (int)(((vt.StartTime.Minute % fiveMinute * oneMinuteSecondsNumber + vt.StartTime.Second) / onePixelsSecondsOnTop)) + barMargin.Left + 1;
                 videoTopRect.EndPoint = videoTopRect.StartPoint + (int)topRectWidth - 1;
             }
             else
             {
-                videoTopRect.StartPoint = vt.StartTime.Minute / 5 * (int)fiveMinuteWidth + (int)(((vt.StartTime.Minute % 5 * 60 + vt.StartTime.Second) / onePixelsSecondsOnTop)) + barMargin.Left;
+                videoTopRect.StartPoint = vt.StartTime.Minute / fiveMinute * (int)fiveMinuteWidth + (int)(((vt.StartTime.Minute % fiveMinute * oneMinuteSecondsNumber + vt.StartTime.Second) / onePixelsSecondsOnTop)) + barMargin.Left;
                 videoTopRect.EndPoint = videoTopRect.StartPoint + (int)topRectWidth;
             }
             
@@ -834,12 +834,12 @@ namespace NetSDKCS.Control
             // 10 * 20 + 10 + 720 / 180 = 214. Hour 0 starts one pixel later with the same end.
             if (vt.StartTime.Hour == 0)
             {
-                videoBottomRect.StartPoint = vt.StartTime.Hour * (int)oneHourWidth + barMargin.Left + (int)((vt.StartTime.Minute * 60) / onePixelsSecondsOnBottom) + 1;
+                videoBottomRect.StartPoint = vt.StartTime.Hour * (int)oneHourWidth + barMargin.Left + (int)((vt.StartTime.Minute * oneMinuteSecondsNumber) / onePixelsSecondsOnBottom) + 1;
                 videoBottomRect.EndPoint = videoBottomRect.StartPoint + (int)bottomRectWidth - 1;
             }
             else
             {
-                videoBottomRect.StartPoint = vt.StartTime.Hour * (int)oneHourWidth + barMargin.Left + (int)((vt.StartTime.Minute * 60) / onePixelsSecondsOnBottom);
+                videoBottomRect.StartPoint = vt.StartTime.Hour * (int)oneHourWidth + barMargin.Left + (int)((vt.StartTime.Minute * oneMinuteSecondsNumber) / onePixelsSecondsOnBottom);
                 videoBottomRect.EndPoint = videoBottomRect.StartPoint + (int)bottomRectWidth;
             }
             
